@@ -44,6 +44,13 @@ public partial class Game: MonoBehaviour {
 		Energy = stats [0];
 		XP = Mathf.RoundToInt (stats [1]);
 	}
+	void SaveGame()
+	{
+		// Energy and XP as two 4-byte floats, the layout LoadGame reads.
+		byte[] data = new byte[8];
+		System.Buffer.BlockCopy (new float[] {Energy, XP}, 0, data, 0, data.Length);
+		File.WriteAllBytes (savePath, data);
+	}
 	
 	public int currentAnimal = 0, currentAngry = 0, currentScore=0;
 	public void AddXP(int amount)
@@ -150,12 +157,14 @@ public partial class Game: MonoBehaviour {
 	{
 		// DataManager must be loaded before the jet setup and volume read from it.
 		DataManager.Load ();
+		Unibiller.onPurchaseComplete += OnPurchaseComplete;
 		SetUpJet (DataManager.gameData.jetBought);
 		AudioListener.volume = DataManager.gameData.sound?1f:0f;
 		daylightTimer = Time.realtimeSinceStartup;
 		origambient = RenderSettings.ambientLight;
 		// OpenTutorial below reaches SaveGame through Pause, so the save path is set first.
 		savePath = Path.Combine (Application.persistentDataPath, "gamestate");
+		LoadGame ();
 		this.RefreshEHUD ();
 		this.RefreshXPHUD ();
 		if (!DataManager.gameData.tutorialShown)
@@ -177,6 +186,12 @@ public partial class Game: MonoBehaviour {
 	public void BuyItem()
 	{
 		Unibiller.initiatePurchase ("com.quarora.mosquitosimulator.jetpack", string.Empty);
+	}
+	void OnPurchaseComplete(string productId)
+	{
+		DataManager.gameData.jetBought = true;
+		DataManager.Save ();
+		SetUpJet (true);
 	}
 	void SetDaylight(float val)
 	{

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class miniGameEngine : MonoBehaviour {
+
+	public void Remove(RectTransform bar)
+	{
+		Destroy (bar.gameObject);
+	}
+}
