@@ -32,7 +32,7 @@ namespace UnityEngine
 		public static void DestroyImmediate (Object o) => Destroy (o);
 
 		public static T[] FindObjectsOfType<T> (bool includeInactive = false) where T : Object =>
-			GameObject.all.ToList ().Where (g => includeInactive || g.activeInHierarchy)
+			GameObject.all.Where (g => includeInactive || g.activeInHierarchy)
 				.SelectMany (g => g.components.Cast<Object> ().Prepend (g)).OfType<T> ().ToArray ();
 	}
 
