@@ -64,7 +64,7 @@ public class Human : MonoBehaviour {
 		game.AddXP (25);
 		if (nervousness > maxNervousness)
 			nervousness = maxNervousness;
-		nervIndicator.SetValue ((float)nervousness/(float)maxNervousness);
+		nervIndicator.SetValue ((float)nervousness/maxNervousness);
 		// StartFollowPlayer resets nervousness to 0, so the bar refills from empty.
 		if (nervousness == maxNervousness && !followStarted)
 			StartFollowPlayer ();
@@ -75,7 +75,7 @@ public class Human : MonoBehaviour {
 		game.AddXP (600);
 		game.ShowPopupAnim ();
 		nervousness = 0;
-		nervIndicator.SetValue ((float)nervousness/(float)maxNervousness);
+		nervIndicator.SetValue ((float)nervousness/maxNervousness);
 
 		// The lifetime angry count is reported to its own leaderboard and saved.
 		DataManager.gameData.totalAngry ++;
