@@ -193,10 +193,9 @@ public partial class Game: MonoBehaviour {
 		DataManager.Save ();
 		SetUpJet (true);
 	}
-	void SetDaylight(float val)
+	void SetDaylight(float daylight)
 	{
-		float daylight = val;
-		// val 0 gives black ambient light and zero exposure; 1 restores the starting ambient
+		// daylight 0 gives black ambient light and zero exposure; 1 restores the starting ambient
 		// colour.
 		RenderSettings.ambientLight = Color.Lerp (Color.black, origambient, daylight);
 		skyBox.SetFloat ("_Exposure", daylight);
