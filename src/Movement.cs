@@ -201,10 +201,8 @@ public class Movement : MonoBehaviour
         {
             contacted.gameObject.GetComponent<Rigidbody>().isKinematic = true;
         }
-        float parentRot;
-        parentRot = transform.eulerAngles.y;
-        Vector3 sentRot;
-        sentRot = Quaternion.LookRotation(other.contacts[0].normal, Vector3.up).eulerAngles;
+        float parentRot = transform.eulerAngles.y;
+        Vector3 sentRot = Quaternion.LookRotation(other.contacts[0].normal, Vector3.up).eulerAngles;
         landedNormal = other.contacts[0].normal;
         player.transform.rotation = Quaternion.Euler(sentRot);
 
