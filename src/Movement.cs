@@ -48,9 +48,9 @@ public class Movement : MonoBehaviour
     bool takeOffOrON;
     float targetVelocity = 1;
 
-    public void onAxisChange(Vector2 ch_l)
+    public void onAxisChange(Vector2 axis)
     {
-        joystickAxis = ch_l;
+        joystickAxis = axis;
     }
 
     public void MakeZombie()
