@@ -9,11 +9,11 @@ using Object = UnityEngine.Object;
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
 
 // Each test plays the scenes that the example host builds, through its typed commands.
-public class JobTests
+public class SceneTests
 {
 	readonly string data = Path.Combine (Path.GetTempPath (), "insect-tests", Guid.NewGuid ().ToString ());
 
-	public JobTests ()
+	public SceneTests ()
 	{
 		Unibiller.paid = false;
 		Host.Begin (data);
